@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.IO.Compression;
 using System.Runtime.Serialization.Json;
-using CloudWeb.Storage.v2;
 using Microsoft.Win32;
 using Quaretix.Installer.Bootstrap.Utils;
 using Quaretix.Installer.Utils;
