@@ -47,6 +47,9 @@ internal class ErrorReporting
 {
     private const string App = "Installer";
 
+    private static Uri Endpoint => new Uri(Environment.GetEnvironmentVariable("QUARETIX_REPORTING_URL")
+                                           ?? "https://cloud-api.example/Reporting/v1/Services/ErrorReporting.svc");
+
     public static void ReportException(Exception exception, string group)
     {
         new System.Threading.Thread(() =>
@@ -59,7 +62,7 @@ internal class ErrorReporting
                 binding.MaxReceivedMessageSize = 20971520L;
                 binding.Security.Mode = BasicHttpSecurityMode.Transport;
                 ErrorReportingClient client = new ErrorReportingClient(binding,
-                    new EndpointAddress(new Uri("https://cloud-api.example/Reporting/v1/Services/ErrorReporting.svc")));
+                    new EndpointAddress(Endpoint));
                 var ex = ToErrorException(exception);
                 var errorSample = new CloudWeb.Reporting.v1.Services.ErrorSample
                                             {
@@ -96,7 +99,7 @@ internal class ErrorReporting
                 binding.MaxReceivedMessageSize = 20971520L;
                 binding.Security.Mode = BasicHttpSecurityMode.Transport;
                 ErrorReportingClient client = new ErrorReportingClient(binding,
-                    new EndpointAddress(new Uri("https://cloud-api.example/Reporting/v1/Services/ErrorReporting.svc")));
+                    new EndpointAddress(Endpoint));
 
                 var errorSample = new CloudWeb.Reporting.v1.Services.ErrorSample
                                             {
