@@ -220,7 +220,7 @@ namespace Quaretix.Installer.Bootstrap
                         long colorization = (int)colorization1;
                         AccentColor = new System.Windows.Media.Color 
                                 { 
-                                    A = (byte)(colorization >> 32),
+                                    A = (byte)(colorization >> 24),
                                     B = (byte)(colorization >> 16),
                                     G = (byte)(colorization >> 8),
                                     R = (byte)(colorization >> 0)

@@ -1,9 +1,5 @@
-"""Stand-in for the maker's cloud: its error-reporting service (SOAP 1.1) and its storage service.
-
-Start: python3 stubs/cloud.py PORT FOLDER
-Serves https://localhost:PORT with a self-signed certificate made at start (FOLDER/cert.pem).
-Reporting: POST /Reporting/v1/Services/ErrorReporting.svc keeps each sample in FOLDER/<id>/sample.xml
-and the files added to it beside it. Storage: GET /Storage/v2/<name> links to FOLDER/<name>.
+"""Stand-in for the maker's cloud: its storage and error-reporting (SOAP 1.1) services.
+python3 stubs/cloud.py PORT FOLDER: https://localhost:PORT, certificate made at start in FOLDER/cert.pem.
 """
 import http.server, json, os, ssl, subprocess, sys, uuid
 import xml.etree.ElementTree as ET

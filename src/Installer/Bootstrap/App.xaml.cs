@@ -30,6 +30,7 @@ namespace Quaretix.Installer.Bootstrap
             Localization.SetResource("ru", typeof(RU_Resources));
             Localization.SetResource("sk", typeof(SK_Resources));
             Localization.SetResource("ja", typeof(JA_Resources));
+            Resources.MergedDictionaries.Add(new Colors());
 
             Exit += App_Exit;
         }

@@ -8,6 +8,7 @@ namespace Quaretix.Installer.Bootstrap
     /// Reply from the storage service; each DataMember name gives the lowercase key for that
     /// property.
     /// </summary>
+    [DataContract]
     class StorageResponse
     {
         [DataMember(Name = "success")]
