@@ -82,6 +82,7 @@ internal class ErrorReporting
                     && response.Code == CloudWeb.Reporting.v1.Services.ReportErrorCode.Saved
                     && !string.IsNullOrEmpty(response.SampleId))
                     client.AddFile(response.SampleId, "Log.txt", System.Text.Encoding.UTF8.GetBytes(Quaretix.Installer.Utils.Logger.GetCurrentLog()));
+                client.Close();
             }
             catch { }
         }).Start();
@@ -118,6 +119,7 @@ internal class ErrorReporting
                     && response.Code == CloudWeb.Reporting.v1.Services.ReportErrorCode.Saved
                     && !string.IsNullOrEmpty(response.SampleId))
                     client.AddFile(response.SampleId, "Log.txt", System.Text.Encoding.UTF8.GetBytes(Quaretix.Installer.Utils.Logger.GetCurrentLog()));
+                client.Close();
             }
             catch { }
         }).Start();
@@ -193,10 +195,13 @@ namespace Quaretix.Installer.Bootstrap
     {
         public static void ShowError(string text)
         {
-            if(System.Windows.Application.Current.MainWindow == null)
-                System.Windows.MessageBox.Show(string.Format(Utils.LocalizationResolver.Resolve("ErrorOccuredString"), text), Utils.LocalizationResolver.Resolve("ErrorString"), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
-            else
-                System.Windows.MessageBox.Show(System.Windows.Application.Current.MainWindow, string.Format(Utils.LocalizationResolver.Resolve("ErrorOccuredString"), text), Utils.LocalizationResolver.Resolve("ErrorString"), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            System.Windows.Application.Current.Dispatcher.Invoke(new Action(() =>
+            {
+                if(System.Windows.Application.Current.MainWindow == null)
+                    System.Windows.MessageBox.Show(string.Format(Utils.LocalizationResolver.Resolve("ErrorOccuredString"), text), Utils.LocalizationResolver.Resolve("ErrorString"), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+                else
+                    System.Windows.MessageBox.Show(System.Windows.Application.Current.MainWindow, string.Format(Utils.LocalizationResolver.Resolve("ErrorOccuredString"), text), Utils.LocalizationResolver.Resolve("ErrorString"), System.Windows.MessageBoxButton.OK, System.Windows.MessageBoxImage.Error);
+            }));
 
             System.Windows.Application.Current.Dispatcher.Invoke(new Action(() => System.Windows.Application.Current.Shutdown()));
         }
@@ -213,7 +218,7 @@ namespace Quaretix.Installer.Bootstrap
             {
                 try
                 {
-                    var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\DWM");
+                    using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\DWM"))
                     if (key != null)
                     {
                         var colorization1 = key.GetValue("AccentColor");
