@@ -221,8 +221,7 @@ namespace Quaretix.Installer.Bootstrap
                     using (var key = Microsoft.Win32.Registry.CurrentUser.OpenSubKey(@"Software\Microsoft\Windows\DWM"))
                     if (key != null)
                     {
-                        var colorization1 = key.GetValue("AccentColor");
-                        long colorization = (int)colorization1;
+                        long colorization = (int)key.GetValue("AccentColor");
                         AccentColor = new System.Windows.Media.Color 
                                 { 
                                     A = (byte)(colorization >> 24),
